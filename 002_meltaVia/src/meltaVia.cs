@@ -1,0 +1,1249 @@
+using System;
+using System.Collections.Concurrent;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Guifreaks.NavigationBar;
+using MRG.Controls.UI;
+using meltaVia.Properties;
+using ixreNix;
+using ixreNix.Utils;
+using Aspose.Email;
+using Aspose.Email.Clients;
+using Aspose.Email.Clients.Exchange;
+using Aspose.Email.Clients.Exchange.WebService;
+using Microsoft.Exchange.WebServices.Data;
+using Microsoft.Identity.Client;
+using Microsoft.Win32;
+using Aspose.Email.Storage.Pst;
+using Parallel = System.Threading.Tasks.Parallel;
+using BrightIdeasSoftware;
+using PstFolderInfo = Aspose.Email.Storage.Pst.FolderInfo;
+namespace meltaVia;
+
+public partial class meltaVia : Form
+{
+    private void bw_DoWork(object status)
+	{
+		scanningProcess = true;
+		callback = status as IProgressCallback;
+		if (MailFrom.InvokeRequired)
+		{
+			MailFrom.Invoke(new MethodInvoker(delegate
+			{
+				try
+                {
+                    fastObjectListView1.Visible = false;
+					treeViewContact.BeginUpdate();
+					treeViewCalendar.BeginUpdate();
+					treeViewTask.BeginUpdate();
+					treeViewNotes.BeginUpdate();
+					treeViewJournal.BeginUpdate();
+                    treeViewMails.BeginUpdate();
+                    treeView1.BeginUpdate();
+                }
+                catch
+				{
+				}
+			}));
+		}
+		else
+		{
+			try
+            {
+                fastObjectListView1.Visible = false;
+                treeViewContact.BeginUpdate();
+                treeViewCalendar.BeginUpdate();
+                treeViewTask.BeginUpdate();
+                treeViewNotes.BeginUpdate();
+                treeViewJournal.BeginUpdate();
+                treeViewMails.BeginUpdate();
+                treeView1.BeginUpdate();
+            }
+            catch
+			{
+			}
+		}
+        try {
+            foreach (sourceFileList row in sourceFileListData)
+            {
+                try
+                {
+                    StartOSTPSTScaningProcess(row);
+                    PopulateTreeView("All", treeViewMails, row);
+                    PopulateTreeView("contact", treeViewContact, row);
+                    PopulateTreeView("calendar", treeViewCalendar, row);
+                    PopulateTreeView("task", treeViewTask, row);
+                    PopulateTreeView("notes", treeViewNotes, row);
+                    PopulateTreeView("journal", treeViewJournal, row);
+                }
+                catch { }
+            }
+            if (MailFrom.InvokeRequired)
+            {
+                MailFrom.Invoke(new MethodInvoker(delegate
+                {
+                    try
+                    {
+                        fastObjectListView1.Visible = true;
+                        if (_language == "de")
+                        {
+                            callback.SetText("Een ogenblik geduld met het laden van de mappenboom");
+                        }
+                        else if (_language == "es")
+                        {
+                            callback.SetText("Espere cargando el árbol de carpetas");
+                        }
+                        else if (_language == "fr")
+                        {
+                            callback.SetText("Veuillez patienter lors du chargement de l'arborescence des dossiers");
+                        }
+                        else if (_language == "it")
+                        {
+                            callback.SetText("Attendere il caricamento dell'albero delle cartelle");
+                        }
+                        else if (_language == "ja")
+                        {
+                            callback.SetText("フォルダー ツリーの読み込みをお待ちください");
+                        }
+                        else
+                        {
+                            callback.SetText("Please wait loading folder tree");
+                        }
+
+                        foreach (TreeNode roots in treeView1.Nodes)
+                        {
+                            roots.Checked = true;
+                            roots.ExpandAll();
+                            treeView1.SelectedNode = roots;
+                        }
+                        treeView1.EndUpdate();
+
+                        foreach (TreeNode roots in treeViewMails.Nodes)
+                        {
+                            roots.Checked = true;
+                            roots.ExpandAll();
+                            treeViewMails.SelectedNode = roots;
+                        }
+
+                        foreach (TreeNode roots in treeViewContact.Nodes)
+                        {
+                            roots.Checked = true;
+                            roots.ExpandAll();
+                            treeViewContact.SelectedNode = roots;
+                        }
+
+                        foreach (TreeNode roots in treeViewNotes.Nodes)
+                        {
+                            roots.Checked = true;
+                            roots.ExpandAll();
+                            treeViewNotes.SelectedNode = roots;
+                        }
+
+                        foreach (TreeNode roots in treeViewTask.Nodes)
+                        {
+                            roots.Checked = true;
+                            roots.ExpandAll();
+                            treeViewTask.SelectedNode = roots;
+                        }
+
+                        foreach (TreeNode roots in treeViewJournal.Nodes)
+                        {
+                            roots.Checked = true;
+                            roots.ExpandAll();
+                            treeViewJournal.SelectedNode = roots;
+                        }
+
+                        foreach (TreeNode roots in treeViewCalendar.Nodes)
+                        {
+                            roots.Checked = true;
+                            roots.ExpandAll();
+                            treeViewCalendar.SelectedNode = roots;
+                        }
+                        treeViewContact.EndUpdate();
+                        treeViewCalendar.EndUpdate();
+                        treeViewTask.EndUpdate();
+                        treeViewNotes.EndUpdate();
+                        treeViewJournal.EndUpdate();
+                        treeViewMails.EndUpdate();
+                    }
+                    catch
+                    {
+                    }
+                }));
+            }
+            else
+            {
+                try
+                {
+                    fastObjectListView1.Visible = true;
+                    if (_language == "de")
+                    {
+                        callback.SetText("Een ogenblik geduld met het laden van de mappenboom");
+                    }
+                    else if (_language == "es")
+                    {
+                        callback.SetText("Espere cargando el árbol de carpetas");
+                    }
+                    else if (_language == "fr")
+                    {
+                        callback.SetText("Veuillez patienter lors du chargement de l'arborescence des dossiers");
+                    }
+                    else if (_language == "it")
+                    {
+                        callback.SetText("Attendere il caricamento dell'albero delle cartelle");
+                    }
+                    else if (_language == "ja")
+                    {
+                        callback.SetText("フォルダー ツリーの読み込みをお待ちください");
+                    }
+                    else
+                    {
+                        callback.SetText("Please wait loading folder tree");
+                    }
+                    foreach (TreeNode roots in treeView1.Nodes)
+                    {
+                        roots.Checked = true;
+                        roots.Expand();
+                        treeView1.SelectedNode = roots;
+                    }
+                    treeView1.EndUpdate();
+
+                    foreach (TreeNode roots in treeViewMails.Nodes)
+                    {
+                        roots.Checked = true;
+                        roots.Expand();
+                        treeViewMails.SelectedNode = roots;
+                    }
+
+                    foreach (TreeNode roots in treeViewContact.Nodes)
+                    {
+                        roots.Checked = true;
+                        roots.Expand();
+                        treeViewContact.SelectedNode = roots;
+                    }
+
+                    foreach (TreeNode roots in treeViewNotes.Nodes)
+                    {
+                        roots.Checked = true;
+                        roots.Expand();
+                        treeViewNotes.SelectedNode = roots;
+                    }
+
+                    foreach (TreeNode roots in treeViewTask.Nodes)
+                    {
+                        roots.Checked = true;
+                        roots.Expand();
+                        treeViewTask.SelectedNode = roots;
+                    }
+
+                    foreach (TreeNode roots in treeViewJournal.Nodes)
+                    {
+                        roots.Checked = true;
+                        roots.Expand();
+                        treeViewJournal.SelectedNode = roots;
+                    }
+
+                    foreach (TreeNode roots in treeViewCalendar.Nodes)
+                    {
+                        roots.Checked = true;
+                        roots.Expand();
+                        treeViewCalendar.SelectedNode = roots;
+                    }
+                    treeViewContact.EndUpdate();
+                    treeViewCalendar.EndUpdate();
+                    treeViewTask.EndUpdate();
+                    treeViewNotes.EndUpdate();
+                    treeViewJournal.EndUpdate();
+                    treeViewMails.EndUpdate();
+                }
+                catch
+                {
+                }
+            }
+
+            callback.End();
+            callback = null;
+        }
+        catch
+        {
+            callback.End();
+            callback = null;
+        }
+		scanningProcess = false;
+	}
+	private void PopulateTreeView(string FolderCls, TreeView treeView, sourceFileList folList)
+	{
+		if (MailFrom.InvokeRequired)
+		{
+			MailFrom.Invoke(new MethodInvoker(delegate
+			{
+				if (scanningProcess && folList != null)
+				{
+					try
+					{
+						OSTFilePath = folList.FilePath;
+						FolderList = folList.FolderList;
+						TreeNode treeNode = treeView.Nodes.Add(OSTFilePath);
+						char sep = '\\';
+						if (FolderList != null)
+						{
+							int c = 0;
+							try
+							{
+								if (callback != null)
+								{
+									callback.Begin(0, FolderList.Count);
+								}
+							}
+							catch
+							{
+							}
+							foreach (clsFolderList folder in FolderList)
+							{
+								try
+								{
+									if (callback != null)
+									{
+										if (_language == "de")
+										{
+											callback.SetText("Even geduld a.u.b. - Maak mappenboom [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
+										}
+										else if (_language == "es")
+										{
+											callback.SetText("Por favor espere - Crear árbol de carpetas [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
+										}
+										else if (_language == "fr")
+										{
+											callback.SetText("Veuillez patienter - Construire l'arborescence des dossiers [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
+										}
+										else if (_language == "it")
+										{
+											callback.SetText("Attendere - Crea albero delle cartelle [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
+										}
+										else if (_language == "ja")
+										{
+											callback.SetText("お待ちください - フォルダーツリーを作成します [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
+										}
+										else
+										{
+											callback.SetText("Please wait - Build Folder Tree [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
+										}
+                                        callback.StepTo(c);
+										c++;
+									}
+								}
+								catch
+								{
+								}
+								try
+								{
+									if (FolderCls == "All")
+									{
+										string parentkey = "";
+										TreeNode nodeFinal = null;
+										string pF = folder.FullPath;
+										if (pF != null && !folder.folderInfo.ContainerClass.ToLower().Contains("contact") && !folder.folderInfo.ContainerClass.ToLower().Contains("appointment") && !folder.folderInfo.ContainerClass.ToLower().Contains("stickynote") && !folder.folderInfo.ContainerClass.ToLower().Contains("task") && !folder.folderInfo.ContainerClass.ToLower().Contains("journal"))
+										{
+											try
+											{
+												clsFolderList flR = new clsFolderList();
+												flR = folder;
+												flR.FullPath = pF;
+												pF = pF.Replace(OSTFilePath, "");
+												string[] subpaths = pF.Split(sep);
+												foreach (string pathFolder in subpaths)
+												{
+													try
+													{
+														if (pathFolder != "")
+														{
+															try
+															{
+																parentkey = parentkey + pathFolder + sep.ToString();
+																int imageIndex2 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
+																if (childNode.Length == 0)
+																{
+																	if (nodeFinal == null)
+																	{
+																		nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex2, imageIndex2);
+																		if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																		{
+																			flR.TreeNode = nodeFinal;
+																		}
+																	}
+																	else
+																	{
+																		nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex2, imageIndex2);
+																		if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																		{
+																			flR.TreeNode = nodeFinal;
+																		}
+																	}
+																}
+																else
+																{
+																	nodeFinal = childNode[0];
+																}
+															}
+															catch
+															{
+															}
+														}
+													}
+													catch
+													{
+													}
+												}
+												FolderListMail.Add(flR);
+											}
+											catch
+											{
+											}
+										}
+									}
+									else if (FolderCls == "contact")
+									{
+										string parentkey = "";
+										TreeNode nodeFinal = null;
+										string pF = folder.FullPath;
+										if (pF != null)
+										{
+											try
+											{
+												if (folder.folderInfo.ContainerClass.ToLower().Contains("contact"))
+												{
+													try
+													{
+														clsFolderList flR = new clsFolderList();
+														flR = folder;
+														flR.FullPath = pF;
+														pF = pF.Replace(OSTFilePath, "");
+														string[] array = pF.Split(sep);
+														foreach (string pathFolder in array)
+														{
+															if (pathFolder != "")
+															{
+																try
+																{
+																	parentkey = parentkey + pathFolder + sep.ToString();
+																	int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																	TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
+																	if (childNode.Length == 0)
+																	{
+																		if (nodeFinal == null)
+																		{
+																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																		else
+																		{
+																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																	}
+																	else
+																	{
+																		nodeFinal = childNode[0];
+																	}
+																}
+																catch
+																{
+																}
+															}
+														}
+														FolderListContact.Add(flR);
+													}
+													catch
+													{
+													}
+												}
+											}
+											catch
+											{
+											}
+										}
+									}
+									else if (FolderCls == "calendar")
+									{
+										string parentkey = "";
+										TreeNode nodeFinal = null;
+										string pF = folder.FullPath;
+										if (pF != null)
+										{
+											try
+											{
+												if (folder.folderInfo.ContainerClass.ToLower().Contains("appointment"))
+												{
+													try
+													{
+														clsFolderList flR = new clsFolderList();
+														flR = folder;
+														flR.FullPath = pF;
+														pF = pF.Replace(OSTFilePath, "");
+														string[] array2 = pF.Split(sep);
+														foreach (string pathFolder in array2)
+														{
+															if (pathFolder != "")
+															{
+																try
+																{
+																	parentkey = parentkey + pathFolder + sep.ToString();
+																	int imageIndex3 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																	TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
+																	if (childNode.Length == 0)
+																	{
+																		if (nodeFinal == null)
+																		{
+																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex3, imageIndex3);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																		else
+																		{
+																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex3, imageIndex3);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																	}
+																	else
+																	{
+																		nodeFinal = childNode[0];
+																	}
+																}
+																catch
+																{
+																}
+															}
+														}
+														FolderListCalendar.Add(flR);
+													}
+													catch
+													{
+													}
+												}
+											}
+											catch
+											{
+											}
+										}
+									}
+									else if (FolderCls == "notes")
+									{
+										string parentkey = "";
+										TreeNode nodeFinal = null;
+										string pF = folder.FullPath;
+										if (pF != null)
+										{
+											try
+											{
+												if (folder.folderInfo.ContainerClass.ToLower().Contains("stickynote"))
+												{
+													try
+													{
+														clsFolderList flR = new clsFolderList();
+														flR = folder;
+														flR.FullPath = pF;
+														pF = pF.Replace(OSTFilePath, "");
+														string[] subpaths = pF.Split(sep);
+														foreach (string pathFolder in subpaths)
+														{
+															try
+															{
+																if (pathFolder != "")
+																{
+																	parentkey = parentkey + pathFolder + sep.ToString();
+																	int imageIndex4 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																	TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
+																	if (childNode.Length == 0)
+																	{
+																		if (nodeFinal == null)
+																		{
+																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex4, imageIndex4);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																		else
+																		{
+																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex4, imageIndex4);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																	}
+																	else
+																	{
+																		nodeFinal = childNode[0];
+																	}
+																}
+															}
+															catch
+															{
+															}
+														}
+														FolderListNotes.Add(flR);
+													}
+													catch
+													{
+													}
+												}
+											}
+											catch
+											{
+											}
+										}
+									}
+									else if (FolderCls == "task")
+									{
+										string parentkey = "";
+										TreeNode nodeFinal = null;
+										string pF = folder.FullPath;
+										if (pF != null)
+										{
+											try
+											{
+												if (folder.folderInfo.ContainerClass.ToLower().Contains("task"))
+												{
+													try
+													{
+														clsFolderList flR = new clsFolderList();
+														flR = folder;
+														flR.FullPath = pF;
+														pF = pF.Replace(OSTFilePath, "");
+														string[] array3 = pF.Split(sep);
+														foreach (string pathFolder in array3)
+														{
+															if (pathFolder != "")
+															{
+																try
+																{
+																	parentkey = parentkey + pathFolder + sep.ToString();
+																	int imageIndex5 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																	TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
+																	if (childNode.Length == 0)
+																	{
+																		if (nodeFinal == null)
+																		{
+																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex5, imageIndex5);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																		else
+																		{
+																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex5, imageIndex5);
+																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																			{
+																				flR.TreeNode = nodeFinal;
+																			}
+																		}
+																	}
+																	else
+																	{
+																		nodeFinal = childNode[0];
+																	}
+																}
+																catch
+																{
+																}
+															}
+														}
+														FolderListTask.Add(flR);
+													}
+													catch
+													{
+													}
+												}
+											}
+											catch
+											{
+											}
+										}
+									}
+									else
+									{
+										if (!(FolderCls == "journal"))
+										{
+											continue;
+										}
+										string parentkey = "";
+										TreeNode nodeFinal = null;
+										string pF = folder.FullPath;
+										if (pF == null)
+										{
+											continue;
+										}
+										try
+										{
+											if (!folder.folderInfo.ContainerClass.ToLower().Contains("journal"))
+											{
+												continue;
+											}
+											try
+											{
+												clsFolderList flR = new clsFolderList();
+												flR = folder;
+												flR.FullPath = pF;
+												pF = pF.Replace(OSTFilePath, "");
+												string[] array4 = pF.Split(sep);
+												foreach (string pathFolder in array4)
+												{
+													if (pathFolder != "")
+													{
+														try
+														{
+															parentkey = parentkey + pathFolder + sep.ToString();
+															int imageIndex6 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+															TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
+															if (childNode.Length == 0)
+															{
+																if (nodeFinal == null)
+																{
+																	nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex6, imageIndex6);
+																	if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																	{
+																		flR.TreeNode = nodeFinal;
+																	}
+																}
+																else
+																{
+																	nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex6, imageIndex6);
+																	if (flR.TreeNode.FullPath == nodeFinal.FullPath)
+																	{
+																		flR.TreeNode = nodeFinal;
+																	}
+																}
+															}
+															else
+															{
+																nodeFinal = childNode[0];
+															}
+														}
+														catch
+														{
+														}
+													}
+												}
+												FolderListJournal.Add(flR);
+												continue;
+											}
+											catch
+											{
+												continue;
+											}
+										}
+										catch
+										{
+											continue;
+										}
+									}
+								}
+								catch
+								{
+								}
+							}
+						}
+					}
+					catch
+					{
+					}
+				}
+			}));
+			return;
+		}
+		if (!scanningProcess || folList == null)
+		{
+			return;
+		}
+		try
+		{
+			OSTFilePath = folList.FilePath;
+			FolderList = folList.FolderList;
+			TreeNode treeNode2 = treeView.Nodes.Add(OSTFilePath);
+			char sep2 = '\\';
+			if (FolderList == null)
+			{
+				return;
+			}
+			int c2 = 0;
+			try
+			{
+				if (callback != null)
+				{
+					callback.Begin(0, FolderList.Count);
+				}
+			}
+			catch
+			{
+			}
+			foreach (clsFolderList folder2 in FolderList)
+			{
+				try
+				{
+					if (callback != null)
+					{
+						Thread.Sleep(50);
+						if (_language == "de")
+						{
+							callback.SetText("Even geduld a.u.b. - Maak mappenboom [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+						}
+						else if (_language == "es")
+						{
+							callback.SetText("Por favor espere - Crear árbol de carpetas [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+						}
+						else if (_language == "fr")
+						{
+							callback.SetText("Veuillez patienter - Construire l'arborescence des dossiers [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+						}
+						else if (_language == "it")
+						{
+							callback.SetText("Attendere - Crea albero delle cartelle [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+						}
+						else if (_language == "ja")
+						{
+							callback.SetText("お待ちください - フォルダーツリーを作成します [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+						}
+						else
+						{
+							callback.SetText("Please wait - Build Folder Tree [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+						}
+                        callback.StepTo(c2);
+						c2++;
+					}
+				}
+				catch
+				{
+				}
+				try
+				{
+					if (FolderCls == "All")
+					{
+						string parentkey = "";
+						TreeNode nodeFinal = null;
+						string pF = folder2.FullPath;
+						if (pF != null && !folder2.folderInfo.ContainerClass.ToLower().Contains("contact") && !folder2.folderInfo.ContainerClass.ToLower().Contains("appointment") && !folder2.folderInfo.ContainerClass.ToLower().Contains("stickynote") && !folder2.folderInfo.ContainerClass.ToLower().Contains("task") && !folder2.folderInfo.ContainerClass.ToLower().Contains("journal"))
+						{
+							try
+							{
+								clsFolderList flR2 = new clsFolderList();
+								flR2 = folder2;
+								flR2.FullPath = pF;
+								pF = pF.Replace(OSTFilePath, "");
+								string[] subpaths = pF.Split(sep2);
+								foreach (string pathFolder in subpaths)
+								{
+									try
+									{
+										if (pathFolder != "")
+										{
+											try
+											{
+												parentkey = parentkey + pathFolder + sep2.ToString();
+												int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
+												TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+												if (childNode.Length == 0)
+												{
+													if (nodeFinal == null)
+													{
+														nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+														if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+														{
+															flR2.TreeNode = nodeFinal;
+														}
+													}
+													else
+													{
+														nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+														if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+														{
+															flR2.TreeNode = nodeFinal;
+														}
+													}
+												}
+												else
+												{
+													nodeFinal = childNode[0];
+												}
+											}
+											catch
+											{
+											}
+										}
+									}
+									catch
+									{
+									}
+								}
+								FolderListMail.Add(flR2);
+							}
+							catch
+							{
+							}
+						}
+					}
+					else if (FolderCls == "contact")
+					{
+						string parentkey = "";
+						TreeNode nodeFinal = null;
+						string pF = folder2.FullPath;
+						if (pF != null)
+						{
+							try
+							{
+								if (folder2.folderInfo.ContainerClass.ToLower().Contains("contact"))
+								{
+									try
+									{
+										clsFolderList flR2 = new clsFolderList();
+										flR2 = folder2;
+										flR2.FullPath = pF;
+										pF = pF.Replace(OSTFilePath, "");
+										string[] array = pF.Split(sep2);
+										foreach (string pathFolder in array)
+										{
+											if (pathFolder != "")
+											{
+												try
+												{
+													parentkey = parentkey + pathFolder + sep2.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													if (childNode.Length == 0)
+													{
+														if (nodeFinal == null)
+														{
+															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+														else
+														{
+															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+													}
+													else
+													{
+														nodeFinal = childNode[0];
+													}
+												}
+												catch
+												{
+												}
+											}
+										}
+										FolderListContact.Add(flR2);
+									}
+									catch
+									{
+									}
+								}
+							}
+							catch
+							{
+							}
+						}
+					}
+					else if (FolderCls == "calendar")
+					{
+						string parentkey = "";
+						TreeNode nodeFinal = null;
+						string pF = folder2.FullPath;
+						if (pF != null)
+						{
+							try
+							{
+								if (folder2.folderInfo.ContainerClass.ToLower().Contains("appointment"))
+								{
+									try
+									{
+										clsFolderList flR2 = new clsFolderList();
+										flR2 = folder2;
+										flR2.FullPath = pF;
+										pF = pF.Replace(OSTFilePath, "");
+										string[] array2 = pF.Split(sep2);
+										foreach (string pathFolder in array2)
+										{
+											if (pathFolder != "")
+											{
+												try
+												{
+													parentkey = parentkey + pathFolder + sep2.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													if (childNode.Length == 0)
+													{
+														if (nodeFinal == null)
+														{
+															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+														else
+														{
+															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+													}
+													else
+													{
+														nodeFinal = childNode[0];
+													}
+												}
+												catch
+												{
+												}
+											}
+										}
+										FolderListCalendar.Add(flR2);
+									}
+									catch
+									{
+									}
+								}
+							}
+							catch
+							{
+							}
+						}
+					}
+					else if (FolderCls == "notes")
+					{
+						string parentkey = "";
+						TreeNode nodeFinal = null;
+						string pF = folder2.FullPath;
+						if (pF != null)
+						{
+							try
+							{
+								if (folder2.folderInfo.ContainerClass.ToLower().Contains("stickynote"))
+								{
+									try
+									{
+										clsFolderList flR2 = new clsFolderList();
+										flR2 = folder2;
+										flR2.FullPath = pF;
+										pF = pF.Replace(OSTFilePath, "");
+										string[] subpaths = pF.Split(sep2);
+										foreach (string pathFolder in subpaths)
+										{
+											try
+											{
+												if (pathFolder != "")
+												{
+													parentkey = parentkey + pathFolder + sep2.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													if (childNode.Length == 0)
+													{
+														if (nodeFinal == null)
+														{
+															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+														else
+														{
+															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+													}
+													else
+													{
+														nodeFinal = childNode[0];
+													}
+												}
+											}
+											catch
+											{
+											}
+										}
+										FolderListNotes.Add(flR2);
+									}
+									catch
+									{
+									}
+								}
+							}
+							catch
+							{
+							}
+						}
+					}
+					else if (FolderCls == "task")
+					{
+						string parentkey = "";
+						TreeNode nodeFinal = null;
+						string pF = folder2.FullPath;
+						if (pF != null)
+						{
+							try
+							{
+								if (folder2.folderInfo.ContainerClass.ToLower().Contains("task"))
+								{
+									try
+									{
+										clsFolderList flR2 = new clsFolderList();
+										flR2 = folder2;
+										flR2.FullPath = pF;
+										pF = pF.Replace(OSTFilePath, "");
+										string[] array3 = pF.Split(sep2);
+										foreach (string pathFolder in array3)
+										{
+											if (pathFolder != "")
+											{
+												try
+												{
+													parentkey = parentkey + pathFolder + sep2.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													if (childNode.Length == 0)
+													{
+														if (nodeFinal == null)
+														{
+															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+														else
+														{
+															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+													}
+													else
+													{
+														nodeFinal = childNode[0];
+													}
+												}
+												catch
+												{
+												}
+											}
+										}
+										FolderListTask.Add(flR2);
+									}
+									catch
+									{
+									}
+								}
+							}
+							catch
+							{
+							}
+						}
+					}
+					else if (FolderCls == "journal")
+					{
+						string parentkey = "";
+						TreeNode nodeFinal = null;
+						string pF = folder2.FullPath;
+						if (pF != null)
+						{
+							try
+							{
+								if (folder2.folderInfo.ContainerClass.ToLower().Contains("journal"))
+								{
+									try
+									{
+										clsFolderList flR2 = new clsFolderList();
+										flR2 = folder2;
+										flR2.FullPath = pF;
+										pF = pF.Replace(OSTFilePath, "");
+										string[] array4 = pF.Split(sep2);
+										foreach (string pathFolder in array4)
+										{
+											if (pathFolder != "")
+											{
+												try
+												{
+													parentkey = parentkey + pathFolder + sep2.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													if (childNode.Length == 0)
+													{
+														if (nodeFinal == null)
+														{
+															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+														else
+														{
+															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															{
+																flR2.TreeNode = nodeFinal;
+															}
+														}
+													}
+													else
+													{
+														nodeFinal = childNode[0];
+													}
+												}
+												catch
+												{
+												}
+											}
+										}
+										FolderListJournal.Add(flR2);
+									}
+									catch
+									{
+									}
+								}
+							}
+							catch
+							{
+							}
+						}
+					}
+				}
+				catch
+				{
+				}
+			}
+		}
+		catch
+		{
+		}
+	}
+}
