@@ -1,0 +1,6 @@
+namespace access_o365
+{
+    public class AccessParameters
+    {
+    }
+}
