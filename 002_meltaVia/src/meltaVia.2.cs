@@ -415,6 +415,21 @@ namespace meltaVia
                 
             }
         }
+        private static string Decrypt(string cipherText)
+        {
+            byte[] cipherBytes = Convert.FromBase64String(cipherText);
+            return System.Text.Encoding.UTF8.GetString(cipherBytes);
+        }
+        private static string DecompressString(string compressedText)
+        {
+            byte[] gZipBuffer = Convert.FromBase64String(compressedText);
+            using (MemoryStream memoryStream = new MemoryStream(gZipBuffer))
+            using (System.IO.Compression.GZipStream gZipStream = new System.IO.Compression.GZipStream(memoryStream, System.IO.Compression.CompressionMode.Decompress))
+            using (StreamReader reader = new StreamReader(gZipStream, System.Text.Encoding.UTF8))
+            {
+                return reader.ReadToEnd();
+            }
+        }
         private void StartOSTPSTScaningProcess(sourceFileList soFileList)
         {
             int imageIndex = 0;

@@ -9,8 +9,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Aspose.Email.Imap;
-using Aspose.Email.Pop3;
 using Aspose.Email.Storage.Pst;
 using BrightIdeasSoftware;
 using Microsoft.Exchange.WebServices.Data;
@@ -269,7 +267,7 @@ namespace meltaVia
                 else
                 {
                     HasCheckedChildNodes(e.Node, false);
-                    CheckUncheckedFolder(e.Node, true);
+                    CheckUncheckedFolder(e.Node, false);
                 }
                 treeView1.EndUpdate();
             }
@@ -600,6 +598,48 @@ namespace meltaVia
             {
             }
         }
+        private void SetupColumns()
+        {
+            fastObjectListView1.Columns.Clear();
+            fastObjectListView1.Columns.Add(new OLVColumn("No", "szNo"));
+            fastObjectListView1.Columns.Add(new OLVColumn("Date", "szDate"));
+            fastObjectListView1.Columns.Add(new OLVColumn("From", "szFrom"));
+            fastObjectListView1.Columns.Add(new OLVColumn("Subject", "szSubject"));
+            fastObjectListView1.Columns.Add(new OLVColumn("Type", "szTYPE"));
+            fastObjectListView1.Columns.Add(new OLVColumn("Attachment", "szATTSTAT"));
+            ResizeListViewColumns(fastObjectListView1);
+        }
+        private void ResizeListViewColumns(ListView lv)
+        {
+            foreach (ColumnHeader column in lv.Columns)
+            {
+                column.Width = column.Index == 3 ? 300 : 140;
+            }
+        }
+        private void validate()
+        {
+            string activationCode = null;
+            try
+            {
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\meltaVia"))
+                {
+                    if (key != null)
+                    {
+                        activationCode = Convert.ToString(key.GetValue("Activation"));
+                    }
+                }
+            }
+            catch
+            {
+            }
+            // The program holds no key to check an activation code with: it stays in trial.
+            toolStripButtonBuyNow.Visible = true;
+            toolStripButtonActivateNow.Visible = true;
+        }
+        private void buttonLang_Click(object sender, EventArgs e)
+        {
+            _context_menu_string.Show(buttonLang, new Point(0, buttonLang.Height));
+        }
         private void myContextMenuStrip_ItemClicked(Object sender, ToolStripItemClickedEventArgs e)
         {
             try
@@ -671,6 +711,66 @@ namespace meltaVia
                 OSTPSTMailView(tempobj);
             }
         }  
+        private void OSTPSTMailView(ExMailHeaderClass tempobj)
+        {
+            if (tempobj != null)
+            {
+                try
+                {
+                    Aspose.Email.Mapi.MapiMessage _msg = Aspose.Email.Mapi.MapiMessage.FromFile(tempobj.cPath);
+                    miritia.PDFCreator _reciepent = new miritia.PDFCreator();
+                    textBoxszFrom.Text = tempobj.szFrom;
+                    textBoxszSubject.Text = tempobj.szSubject;
+                    textBoxszDate.Text = tempobj.szDate;
+                    textBoxszTo.Text = _reciepent.GetReciepent(_msg, Aspose.Email.Mapi.MapiRecipientType.MAPI_TO);
+                    textBoxszCc.Text = _reciepent.GetReciepent(_msg, Aspose.Email.Mapi.MapiRecipientType.MAPI_CC);
+                    listView1.Items.Clear();
+                    string filehtml = "";
+                    try
+                    {
+                        foreach (Aspose.Email.Mapi.MapiAttachment attachment in _msg.Attachments)
+                        {
+                            String file = EDBTempPath + attachment.FileName;
+                            ByteArrayToFile(file, attachment.BinaryData);
+                            try
+                            {
+                                listView1.Items.Add(attachment.FileName, _iconListManager.AddFileIcon(file));
+                            }
+                            catch (Exception)
+                            {
+                            }
+                        }
+                        if (!string.IsNullOrEmpty(_msg.BodyHtml))
+                        {
+                            filehtml = EDBTempPath + "body.html";
+                            if (File.Exists(filehtml)) File.Delete(filehtml);
+                            using (StreamWriter writer = new StreamWriter(filehtml, false, Encoding.UTF8))
+                            {
+                                writer.Write(_msg.BodyHtml);
+                                writer.Close();
+                            }
+                        }
+                        else
+                        {
+                            filehtml = EDBTempPath + "body.txt";
+                            if (File.Exists(filehtml)) File.Delete(filehtml);
+                            using (StreamWriter writer = new StreamWriter(filehtml, false, Encoding.UTF8))
+                            {
+                                writer.Write(ConvertRTF2TEXT(_msg.Body ?? ""));
+                                writer.Close();
+                            }
+                        }
+                        if (filehtml != "" && File.Exists(filehtml)) webBrowser1.Url = new Uri(filehtml);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
         private void EMLMailPreView(clsMessageHeader tempobj)
         {
             if (tempobj != null)

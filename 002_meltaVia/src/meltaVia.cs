@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Guifreaks.NavigationBar;
-using MRG.Controls.UI;
-using meltaVia.Properties;
-using ixreNix;
-using ixreNix.Utils;
 using Aspose.Email;
-using Aspose.Email.Clients;
-using Aspose.Email.Clients.Exchange;
-using Aspose.Email.Clients.Exchange.WebService;
 using Microsoft.Exchange.WebServices.Data;
 using Microsoft.Identity.Client;
 using Microsoft.Win32;
@@ -23,6 +18,81 @@ namespace meltaVia;
 
 public partial class meltaVia : Form
 {
+    private List<sourceFileList> sourceFileListData = new List<sourceFileList>();
+    private List<clsFolderList> FolderList = new List<clsFolderList>();
+    private List<clsFolderList> FolderListMail = new List<clsFolderList>();
+    private List<clsFolderList> FolderListContact = new List<clsFolderList>();
+    private List<clsFolderList> FolderListCalendar = new List<clsFolderList>();
+    private List<clsFolderList> FolderListTask = new List<clsFolderList>();
+    private List<clsFolderList> FolderListNotes = new List<clsFolderList>();
+    private List<clsFolderList> FolderListJournal = new List<clsFolderList>();
+    private IProgressCallback callback;
+    private bool scanningProcess;
+    private bool abortProcess;
+    private string _language = "en";
+    private bool _langchange;
+    private string OSTFilePath = "";
+    private string filename = "";
+    private string foldername = "";
+    private string SelectedFolder = "";
+    private string folderClass = "";
+    private clsFolderList currentFolderInfo;
+    private List<ExMailHeaderClass> tempMessageHeaderList = new List<ExMailHeaderClass>();
+    private List<Aspose.Email.Mapi.MapiMessage> tempMessageList = new List<Aspose.Email.Mapi.MapiMessage>();
+    private List<clsMessageHeader> tempEMLMessageHeaderList = new List<clsMessageHeader>();
+    private PersonalStorage personalStorage;
+    private string messagePath = "";
+    private string EDBTempPath = Path.Combine(Path.GetTempPath(), "meltaVia") + Path.DirectorySeparatorChar;
+    private string FileRecoveryType = "";
+    private System.ComponentModel.BackgroundWorker bwscanning;
+    private ImageList _smallImageList = new ImageList();
+    private ImageList _largeImageList = new ImageList();
+    private IconListManager _iconListManager;
+    public static meltaVia MailBoxRecovery;
+
+    public meltaVia()
+    {
+        InitializeComponent();
+    }
+
+    private void toolStripOpen_Click(object sender, EventArgs e)
+    {
+        using (OpenFileDialog openFileDialog = new OpenFileDialog())
+        {
+            openFileDialog.Filter = "Outlook Data File (*.pst;*.ost)|*.pst;*.ost|All files (*.*)|*.*";
+            openFileDialog.Multiselect = true;
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            {
+                OpenSourceFiles(openFileDialog.FileNames);
+            }
+        }
+    }
+    private void OpenSourceFiles(string[] fileNames)
+    {
+        foreach (string file in fileNames)
+        {
+            if (!sourceFileListData.Exists(source => source.FilePath == file))
+            {
+                sourceFileList oFileList = new sourceFileList();
+                oFileList.FilePath = file;
+                sourceFileListData.Add(oFileList);
+            }
+            FileRecoveryType = Path.GetExtension(file).ToLower() == ".ost" ? "OST" : "PST";
+        }
+        foreach (TreeView treeView in new TreeView[] { treeView1, treeViewMails, treeViewContact, treeViewCalendar, treeViewTask, treeViewNotes, treeViewJournal })
+        {
+            treeView.Nodes.Clear();
+        }
+        foreach (List<clsFolderList> folderList in new List<clsFolderList>[] { FolderListMail, FolderListContact, FolderListCalendar, FolderListTask, FolderListNotes, FolderListJournal })
+        {
+            folderList.Clear();
+        }
+        fastObjectListView1.ClearObjects();
+        ProgressWindow oProgressW = new ProgressWindow();
+        oProgressW.Text = "Scanning";
+        ThreadPool.QueueUserWorkItem(new WaitCallback(bw_DoWork), oProgressW);
+        oProgressW.ShowDialog();
+    }
     private void bw_DoWork(object status)
 	{
 		scanningProcess = true;
