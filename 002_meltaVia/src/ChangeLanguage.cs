@@ -7,7 +7,9 @@ namespace meltaVia
     {
         public string GetLangConfig(string key)
         {
-            return ConfigurationManager.AppSettings[key];
+            // Read from the file each time: a setting saved by UpdateConfig counts at once.
+            KeyValueConfigurationElement setting = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[key];
+            return setting == null ? null : setting.Value;
         }
 
         public void UpdateConfig(string key, string value)

@@ -324,6 +324,7 @@ namespace meltaVia
             this.buttonLang.BringToFront();
             this.MainMenuStrip = this.menuStrip1;
             this.Name = "meltaVia";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "meltaVia";
             this.Load += new System.EventHandler(this.meltaVia_Load);
             this.ResumeLayout(false);

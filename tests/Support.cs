@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using MainForm = meltaVia.meltaVia;
+
+// The windows share one display and one set of temp files: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Support
+{
+    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+    public static string SamplePst => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.pst");
+
+    public static T Field<T>(object target, string name) => (T)target.GetType().GetField(name, Any).GetValue(target);
+
+    public static object Call(object target, string name, params object[] args)
+    {
+        try
+        {
+            return (target as Type ?? target.GetType()).GetMethod(name, Any).Invoke(target is Type ? null : target, args);
+        }
+        catch (TargetInvocationException e)
+        {
+            throw e.InnerException;
+        }
+    }
+
+    /// <summary>Writes a mailbox outline (the folders given) to a new file.</summary>
+    public static string Outline(string folders)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "outline" + Guid.NewGuid().ToString("N") + ".pst");
+        File.WriteAllText(path, "<pst>" + folders.Replace('\'', '"') + "</pst>");
+        return path;
+    }
+
+    /// <summary>The main window, shown and loaded, with the mailbox files added as Add File adds them.</summary>
+    public static MainForm Open(params string[] files)
+    {
+        var form = new MainForm();
+        form.Show();
+        Application.DoEvents();
+        if (files.Length > 0)
+            Call(form, "OpenSourceFiles", new object[] { files });
+        return form;
+    }
+
+    public static TreeNode Find(TreeNodeCollection nodes, string text)
+    {
+        foreach (TreeNode node in nodes)
+        {
+            TreeNode found = node.Text == text ? node : Find(node.Nodes, text);
+            if (found != null)
+                return found;
+        }
+        return null;
+    }
+}
