@@ -176,17 +176,6 @@ public class MeltaViaTests
         }
     }
 
-    static string Run(string file, string arguments)
-    {
-        var start = new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
-        using (Process process = Process.Start(start))
-        {
-            string output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            return output.Trim();
-        }
-    }
-
     [Fact]
     public void ChoosingALanguageSavesItAndRestartsTheProgramInIt()
     {
