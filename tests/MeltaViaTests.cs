@@ -201,6 +201,7 @@ public class MeltaViaTests
         finally
         {
             Run("pkill", "-f " + exe);
+            Directory.Delete(program, true);
         }
     }
 
