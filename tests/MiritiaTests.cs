@@ -20,7 +20,7 @@ public class MiritiaTests
             <prop name='NameInfo.DisplayName'>Ann Lee</prop><prop name='NameInfo.GivenName'>Ann</prop><prop name='NameInfo.Surname'>Lee</prop>
             <prop name='ProfessionalInfo.CompanyName'>Example Ltd</prop><prop name='ProfessionalInfo.Title'>Accountant</prop>
             <prop name='PhysicalAddresses.HomeAddress.Street'>2 Elm Road</prop><prop name='PhysicalAddresses.HomeAddress.City'>Springfield</prop>
-            <prop name='PhysicalAddresses.HomeAddress.Country'>US</prop><prop name='PhysicalAddresses.HomeAddress.CountryCode'>A</prop>
+            <prop name='PhysicalAddresses.HomeAddress.Country'>United States</prop><prop name='PhysicalAddresses.HomeAddress.CountryCode'>US</prop>
             <prop name='ElectronicAddresses.Email1.DisplayName'>Ann</prop><prop name='ElectronicAddresses.Email1.EmailAddress'>ann@example.com</prop>
             <prop name='ElectronicAddresses.Email2.DisplayName'>No address</prop>
             <prop name='Telephones.MobileTelephoneNumber'>555 0100</prop><prop name='ElectronicAddresses.BusinessFax.FaxNumber'>555 0199</prop></message>
@@ -93,8 +93,10 @@ public class MiritiaTests
     public void ImportMailItemsTakesTheMessageOrItsMimeFile()
     {
         O365_Lib lib = Lib();
+        lib.tempPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
         Folder folder = lib.InitFolderPathID("Mails", "IPF.Note");
         Assert.Equal("success", lib.ImportMailItems(folder.Id, Message(0)));
+        Assert.Empty(Directory.GetFiles(lib.tempPath));
         string eml = Path.GetTempFileName();
         Message(0).Save(eml, SaveOptions.DefaultEml);
         Assert.Equal("success", lib.ImportMailItems(folder.Id, eml, new DateTime(2020, 1, 2, 3, 4, 5)));
@@ -112,7 +114,7 @@ public class MiritiaTests
         var contact = (Contact)lib.getItemsList(folder.Id).Single();
         Assert.Equal(("Ann Lee", "Ann", "Lee", "Example Ltd", "Accountant"), (contact.DisplayName, contact.GivenName, contact.Surname, contact.CompanyName, contact.JobTitle));
         PhysicalAddressEntry home = contact.PhysicalAddresses[PhysicalAddressKey.Home];
-        Assert.Equal(("2 Elm Road", "Springfield", "USA"), (home.Street, home.City, home.CountryOrRegion));
+        Assert.Equal(("2 Elm Road", "Springfield", "United States"), (home.Street, home.City, home.CountryOrRegion));
         Assert.Equal("ann@example.com", contact.EmailAddresses[EmailAddressKey.EmailAddress1].Address);
         Assert.False(contact.EmailAddresses.ContainsKey(EmailAddressKey.EmailAddress2));
         Assert.Equal(("555 0100", "555 0199"), (contact.PhoneNumbers[PhoneNumberKey.MobilePhone], contact.PhoneNumbers[PhoneNumberKey.BusinessFax]));
@@ -163,6 +165,9 @@ public class MiritiaTests
         var label = new Label();
         Assert.Equal(5, lib.getItemsList(folder.Id, label, 2).Count);
         Assert.Equal("Please wait loading items index - 5", label.Text);
+        FolderId elsewhere = Folder.Bind(new ExchangeService(), WellKnownFolderName.Inbox).Id;
+        Assert.Throws<InvalidOperationException>(() => lib.getItemsList(elsewhere));
+        Assert.Throws<InvalidOperationException>(() => lib.getItemsList(elsewhere, label));
     }
 
     [Fact]
@@ -181,6 +186,14 @@ public class MiritiaTests
             foreach (string line in new[] { "From: Ann Lee [ann@example.com]", "Date: " + new DateTime(2024, 3, 1, 9, 30, 0), "To: Bob [bob@example.com]", "Cc: carol@example.com", "Bcc: Dan [dan@example.com]", "Subject: Quarterly report", "Att: report.txt;", "The report is attached." })
                 Assert.Contains(line, text);
         }
+        var creator = new PDFCreator { tempPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "pdf")).FullName };
+        var mapi = new MapiMessage { Subject = "Escape" };
+        mapi.Attachments.Add(new MapiAttachment { FileName = "../outside.txt", BinaryData = new byte[] { 65 } });
+        creator.CreatePDFFromHTMLFile(mapi, pdf);
+        string eml = Path.Combine(creator.tempPath, "..", "mail.eml");
+        File.WriteAllText(eml, "Subject: Escape\r\nContent-Type: multipart/mixed; boundary=b\r\n\r\n--b\r\nContent-Type: text/plain\r\n\r\nHi\r\n--b\r\nContent-Disposition: attachment; filename=\"../outside.txt\"\r\n\r\nA\r\n--b--\r\n");
+        creator.CreatePDFFromHTMLFile(MailMessage.Load(eml), pdf);
+        Assert.False(File.Exists(Path.Combine(creator.tempPath, "..", "outside.txt")));
     }
 
     [Fact]

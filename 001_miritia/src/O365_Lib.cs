@@ -72,6 +72,7 @@ namespace miritia
             }
             catch (Exception ex)
             {
+                throw;
             }
             return itemsList;
         }
@@ -125,6 +126,7 @@ namespace miritia
             }
             catch (Exception ex)
             {
+                throw;
             }
             return itemsList;
         }
@@ -340,7 +342,7 @@ namespace miritia
                                 String _address = mContact.PhysicalAddresses.HomeAddress.CountryCode;
                                 if (!string.IsNullOrEmpty(_address))
                                 {
-                                    homeAddress.CountryOrRegion += _address;
+                                    homeAddress.CountryOrRegion = homeAddress.CountryOrRegion ?? _address;
                                 }
                             }
                             if (mContact.PhysicalAddresses.HomeAddress.PostalCode != null)
@@ -913,6 +915,7 @@ namespace miritia
 
                         fi.Close();
                     }
+                    System.IO.File.Delete(DefaultSource);
                     ExtendedPropertyDefinition Status = new ExtendedPropertyDefinition(0xE07, Microsoft.Exchange.WebServices.Data.MapiPropertyType.Integer);
                     // Set the time of delivery property.
                     mailInfo.SetExtendedProperty(new ExtendedPropertyDefinition(0xE06, Microsoft.Exchange.WebServices.Data.MapiPropertyType.SystemTime), message.DeliveryTime);
@@ -1139,7 +1142,7 @@ namespace miritia
                                 fid = subfolder.Id;
                             }
                         }
-                        catch (Exception ex) { }
+                        catch (Exception ex) { throw; }
                     }
                 }
                 EWS_CurrentFolder = _rootfolder;
@@ -1147,7 +1150,7 @@ namespace miritia
             }
             catch (Exception e)
             {
-                return null;
+                throw;
             }
         }
 

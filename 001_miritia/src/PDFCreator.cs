@@ -101,26 +101,26 @@ namespace miritia
                 string messageSummaryData = @"<p style=""background-color: #fff; color:#000; line-height:25px; font-family: verdana, Times, serif; font-size:12px; padding-top:8px; border-bottom: 1px solid #000;"">";
                 try
                 {
-                    messageSummaryData += "<b>From:</b> " + message.From.DisplayName;
+                    messageSummaryData += "<b>From:</b> " + System.Net.WebUtility.HtmlEncode(message.From.DisplayName);
                     if (!string.IsNullOrEmpty(message.From.Address))
                     {
-                        messageSummaryData = messageSummaryData + " [" + message.From.Address + "]<br>" + System.Environment.NewLine;
+                        messageSummaryData = messageSummaryData + " [" + System.Net.WebUtility.HtmlEncode(message.From.Address) + "]<br>" + System.Environment.NewLine;
                     }
                     else
                     {
                         messageSummaryData += "<br>" + System.Environment.NewLine; ;
                     }
                     messageSummaryData += "<b>Date:</b> " + message.Date.ToString() + "<br>" + System.Environment.NewLine;
-                    messageSummaryData += "<b>To:</b> " + GetReciepent(message.To) + "<br>" + System.Environment.NewLine;
+                    messageSummaryData += "<b>To:</b> " + System.Net.WebUtility.HtmlEncode(GetReciepent(message.To)) + "<br>" + System.Environment.NewLine;
                     if (!string.IsNullOrEmpty(GetReciepent(message.CC)))
                     {
-                        messageSummaryData += "<b>Cc:</b> " + GetReciepent(message.CC) + "<br>" + System.Environment.NewLine;
+                        messageSummaryData += "<b>Cc:</b> " + System.Net.WebUtility.HtmlEncode(GetReciepent(message.CC)) + "<br>" + System.Environment.NewLine;
                     }
                     if (!string.IsNullOrEmpty(GetReciepent(message.Bcc)))
                     {
-                        messageSummaryData += "<b>Bcc:</b> " + GetReciepent(message.Bcc) + "<br>" + System.Environment.NewLine;
+                        messageSummaryData += "<b>Bcc:</b> " + System.Net.WebUtility.HtmlEncode(GetReciepent(message.Bcc)) + "<br>" + System.Environment.NewLine;
                     }
-                    messageSummaryData += "<b>Subject:</b> " + message.Subject + "<br>" + System.Environment.NewLine;
+                    messageSummaryData += "<b>Subject:</b> " + System.Net.WebUtility.HtmlEncode(message.Subject) + "<br>" + System.Environment.NewLine;
                     try
                     {
                         if (message.Attachments != null && message.Attachments.Count > 0)
@@ -128,8 +128,8 @@ namespace miritia
                             messageSummaryData += "<b>Att:</b> ";
                             foreach (var item in message.Attachments)
                             {
-                                messageSummaryData += item.Name + "; ";
-                                string path = System.IO.Path.Combine(tempPath, item.Name);
+                                messageSummaryData += System.Net.WebUtility.HtmlEncode(item.Name) + "; ";
+                                string path = System.IO.Path.Combine(tempPath, System.IO.Path.GetFileName(item.Name));
                                 item.Save(path);
                             }
                             messageSummaryData += "<br>" + System.Environment.NewLine;
@@ -167,10 +167,14 @@ namespace miritia
                         }
                     }
                     File.Delete(tempFile);
+                    foreach (var item in message.Attachments)
+                    {
+                        File.Delete(System.IO.Path.Combine(tempPath, System.IO.Path.GetFileName(item.Name)));
+                    }
                 }
                 catch (Exception)
                 {
-
+                    File.Delete(tempFile);
                 }
 
             }
@@ -245,26 +249,26 @@ namespace miritia
                 string messageSummaryData = @"<p style=""background-color: #fff; color:#000;line-height:25px; font-family: verdana, Times, serif; font-size:12px; padding-top:8px; border-bottom: 1px solid #000;"">";
                 try
                 {
-                    messageSummaryData += "<b>From:</b> " + message.SenderName;
+                    messageSummaryData += "<b>From:</b> " + System.Net.WebUtility.HtmlEncode(message.SenderName);
                     if (!string.IsNullOrEmpty(message.SenderEmailAddress))
                     {
-                        messageSummaryData = messageSummaryData + " [" + message.SenderEmailAddress + "]<br>" + System.Environment.NewLine;
+                        messageSummaryData = messageSummaryData + " [" + System.Net.WebUtility.HtmlEncode(message.SenderEmailAddress) + "]<br>" + System.Environment.NewLine;
                     }
                     else
                     {
                         messageSummaryData += "<br>" + System.Environment.NewLine; ;
                     }
                     messageSummaryData += "<b>Date:</b> " + message.DeliveryTime.ToString() + "<br>" + System.Environment.NewLine;
-                    messageSummaryData += "<b>To:</b> " + GetReciepent(message, MapiRecipientType.MAPI_TO) + "<br>" + System.Environment.NewLine;
+                    messageSummaryData += "<b>To:</b> " + System.Net.WebUtility.HtmlEncode(GetReciepent(message, MapiRecipientType.MAPI_TO)) + "<br>" + System.Environment.NewLine;
                     if (!string.IsNullOrEmpty(GetReciepent(message, MapiRecipientType.MAPI_CC)))
                     {
-                        messageSummaryData += "<b>Cc:</b> " + GetReciepent(message, MapiRecipientType.MAPI_CC) + "<br>" + System.Environment.NewLine;
+                        messageSummaryData += "<b>Cc:</b> " + System.Net.WebUtility.HtmlEncode(GetReciepent(message, MapiRecipientType.MAPI_CC)) + "<br>" + System.Environment.NewLine;
                     }
                     if (!string.IsNullOrEmpty(GetReciepent(message, MapiRecipientType.MAPI_BCC)))
                     {
-                        messageSummaryData += "<b>Bcc:</b> " + GetReciepent(message, MapiRecipientType.MAPI_BCC) + "<br>" + System.Environment.NewLine;
+                        messageSummaryData += "<b>Bcc:</b> " + System.Net.WebUtility.HtmlEncode(GetReciepent(message, MapiRecipientType.MAPI_BCC)) + "<br>" + System.Environment.NewLine;
                     }
-                    messageSummaryData += "<b>Subject:</b> " + message.Subject + "<br>" + System.Environment.NewLine;
+                    messageSummaryData += "<b>Subject:</b> " + System.Net.WebUtility.HtmlEncode(message.Subject) + "<br>" + System.Environment.NewLine;
                     try
                     {
                         if (message.Attachments != null && message.Attachments.Count > 0)
@@ -272,8 +276,8 @@ namespace miritia
                             messageSummaryData += "<b>Att:</b> ";
                             foreach (MapiAttachment item in message.Attachments)
                             {
-                                messageSummaryData += item.FileName + "; ";
-                                string path = System.IO.Path.Combine(tempPath, item.FileName);
+                                messageSummaryData += System.Net.WebUtility.HtmlEncode(item.FileName) + "; ";
+                                string path = System.IO.Path.Combine(tempPath, System.IO.Path.GetFileName(item.FileName));
                                 item.Save(path);
                             }
                             messageSummaryData += "<br>" + System.Environment.NewLine;
@@ -311,9 +315,13 @@ namespace miritia
                         }                       
                     }
                     File.Delete(tempFile);
+                    foreach (MapiAttachment item in message.Attachments)
+                    {
+                        File.Delete(System.IO.Path.Combine(tempPath, System.IO.Path.GetFileName(item.FileName)));
+                    }
                 }
                 catch (Exception) {
-                    
+                    File.Delete(tempFile);
                 }    
             }
             catch (Exception ex)
