@@ -195,8 +195,8 @@ public class MeltaViaTests
             string restarted = "";
             for (int wait = 0; wait < 120 && restarted == ""; wait++, System.Threading.Thread.Sleep(500))
                 restarted = Run("pgrep", "-f " + exe);
-            string second = Run("timeout", "60 xdotool search --sync --onlyvisible --pid " + restarted + " --name ^meltaVia$");
-            Assert.DoesNotContain(second, new[] { "", window });
+            Assert.NotEqual(first.Id.ToString(), restarted);
+            Assert.NotEqual("", Run("timeout", "60 xdotool search --sync --onlyvisible --pid " + restarted + " --name ^meltaVia$"));
         }
         finally
         {
