@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BrightIdeasSoftware;
 using Guifreaks.NavigationBar;
@@ -73,6 +74,9 @@ public class MeltaViaTests
             Assert.Equal("Notes(1)", Names(Field<TreeView>(form, "treeViewNotes").Nodes[0]));
             Assert.Equal("Journal(1)", Names(Field<TreeView>(form, "treeViewJournal").Nodes[0]));
         }
+        string corrupt = Path.GetTempFileName();
+        File.WriteAllText(corrupt, "not a mailbox");
+        Assert.Contains("root level", Assert.Single(Messages(() => Open(corrupt).Dispose())));
     }
 
     [Fact]
@@ -114,14 +118,19 @@ public class MeltaViaTests
             Assert.Equal(new[] { "0|" + new DateTime(2024, 1, 10) + "||Ann Lee|IPM.Contact|False" }, Rows(list));
             Select(form, "treeView1", "Deleted Items");
             Assert.Empty(list.Items);
+            typeof(MainForm).GetField("EDBTempPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, Path.GetTempFileName() + "/preview/");
+            Assert.Single(Messages(() => Select(form, "treeView1", "Inbox(2)")));
+            Assert.True(Field<NaviBar>(form, "naviBar1").Enabled && Field<TreeView>(form, "treeView1").Enabled);
+            Assert.False(Field<ProgressBar>(form, "progressBar1").Visible);
         }
     }
 
     [Fact]
     public void SelectingAMessagePreviewsItsFieldsAttachmentsAndBody()
     {
+        string outside = Guid.NewGuid().ToString("N") + ".txt";
         string rtf = Outline(@"<folder name='Inbox' class='IPF.Note'><message subject='Rich' from='Ann' fromAddress='ann@example.com' date='2024-05-01T08:00:00'>
-            <to name='Bob' address='bob@example.com'/><to address='eve@example.com'/><cc name='Carol'/>
+            <to name='Bob' address='bob@example.com'/><to address='eve@example.com'/><cc name='Carol'/><attachment name='../" + outside + @"'>QUJD</attachment>
             <body>{\rtf1\ansi{\fonttbl\f0 Arial;}\f0 Hello\par World}</body></message></folder>");
         using (MainForm form = Open(SamplePst, rtf))
         {
@@ -153,6 +162,8 @@ public class MeltaViaTests
             Assert.Equal("Bob [bob@example.com],eve@example.com", Field<TextBox>(form, "textBoxszTo").Text);
             Assert.Equal("Carol", Field<TextBox>(form, "textBoxszCc").Text);
             Assert.Equal("Hello" + Environment.NewLine + "World", File.ReadAllText(preview + "body.txt"));
+            Assert.Equal("ABC", File.ReadAllText(preview + outside));
+            Assert.False(File.Exists(Path.Combine(preview, "..", outside)));
         }
     }
 

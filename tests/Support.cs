@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -47,6 +48,33 @@ static class Support
         if (files.Length > 0)
             Call(form, "OpenSourceFiles", new object[] { files });
         return form;
+    }
+
+    /// <summary>Runs the action, closing each message box that it shows; returns the boxes' texts.</summary>
+    public static List<string> Messages(Action action)
+    {
+        var boxes = new List<Form>();
+        EventHandler close = delegate
+        {
+            lock (boxes)
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && !boxes.Contains(f)).ToList())
+                {
+                    boxes.Add(box);
+                    box.BeginInvoke(new MethodInvoker(box.Close));
+                }
+            }
+        };
+        Application.Idle += close;
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Application.Idle -= close;
+        }
+        return boxes.Select(box => Field<string>(box, "msgbox_text")).ToList();
     }
 
     public static TreeNode Find(TreeNodeCollection nodes, string text)

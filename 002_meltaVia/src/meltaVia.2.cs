@@ -531,17 +531,17 @@ namespace meltaVia
                                 }
                                 soFileList.FolderList = this.FolderList;
                             }
-                            catch (FileNotFoundException)
-                            { }
-                            catch (FileLoadException)
-                            { }
-                            catch (Exception)
-                            { }
+                            catch (FileNotFoundException exp)
+                            { MessageBox.Show(exp.Message); }
+                            catch (FileLoadException exp)
+                            { MessageBox.Show(exp.Message); }
+                            catch (Exception exp)
+                            { MessageBox.Show(exp.Message); }
                         }
                     }
-                    catch
+                    catch (Exception exp)
                     {
-
+                        MessageBox.Show(exp.Message);
                     }
                 }
             }
@@ -877,9 +877,14 @@ namespace meltaVia
                 }
 
             }
-            catch
+            catch (Exception exp)
             {
-                
+                this.Invoke(new MethodInvoker(() => {
+                    this.naviBar1.Enabled = true;
+                    treeView1.Enabled = true;
+                    progressBar1.Visible = false;
+                }));
+                MessageBox.Show(exp.Message);
             }
            
             callback.End();

@@ -681,12 +681,14 @@ namespace meltaVia
                 if (_ByteArray != null)
                 {
                     // Open file for writing
-                    System.IO.FileStream _FileStream = new System.IO.FileStream(_FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-                    // Writes a block of bytes to this stream using data from a byte array.
-                    _FileStream.Write(_ByteArray, 0, _ByteArray.Length);
+                    using (System.IO.FileStream _FileStream = new System.IO.FileStream(_FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                    {
+                        // Writes a block of bytes to this stream using data from a byte array.
+                        _FileStream.Write(_ByteArray, 0, _ByteArray.Length);
 
-                    // close file stream
-                    _FileStream.Close();
+                        // close file stream
+                        _FileStream.Close();
+                    }
 
                     return true;
                 }
@@ -730,7 +732,7 @@ namespace meltaVia
                     {
                         foreach (Aspose.Email.Mapi.MapiAttachment attachment in _msg.Attachments)
                         {
-                            String file = EDBTempPath + attachment.FileName;
+                            String file = EDBTempPath + Path.GetFileName(attachment.FileName);
                             ByteArrayToFile(file, attachment.BinaryData);
                             try
                             {
@@ -746,6 +748,7 @@ namespace meltaVia
                             if (File.Exists(filehtml)) File.Delete(filehtml);
                             using (StreamWriter writer = new StreamWriter(filehtml, false, Encoding.UTF8))
                             {
+                                writer.Write("<!-- saved from url=(0014)about:internet -->" + Environment.NewLine);
                                 writer.Write(_msg.BodyHtml);
                                 writer.Close();
                             }
@@ -804,7 +807,7 @@ namespace meltaVia
                                     filename = _msg.Attachments[j].ContentType_Name;
                                 }
                                 filename = filename.Replace("\t", "");
-                                String file = EDBTempPath + filename;
+                                String file = EDBTempPath + Path.GetFileName(filename);
                                 try
                                 {
                                     if (_msg.Attachments[j].Data != null)
@@ -840,6 +843,7 @@ namespace meltaVia
                             if (File.Exists(filehtml)) File.Delete(filehtml);
                             using (StreamWriter writer = new StreamWriter(filehtml, false, Encoding.UTF8))
                             {
+                                writer.Write("<!-- saved from url=(0014)about:internet -->" + Environment.NewLine);
                                 writer.Write(_msg.BodyHtml.ToString());
                                 writer.Close();
                             }
@@ -867,8 +871,10 @@ namespace meltaVia
                                     if (entity.Data != null)
                                     {
                                         byte[] data = entity.Data;
-                                        
-                                        ByteArrayToFile(filehtml, data);
+                                        using (FileStream stream = new FileStream(filehtml, FileMode.Append, FileAccess.Write))
+                                        {
+                                            stream.Write(data, 0, data.Length);
+                                        }
                                     }
                                 }
                             }

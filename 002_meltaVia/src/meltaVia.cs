@@ -147,7 +147,7 @@ public partial class meltaVia : Form
                     PopulateTreeView("notes", treeViewNotes, row);
                     PopulateTreeView("journal", treeViewJournal, row);
                 }
-                catch { }
+                catch (Exception exp) { MessageBox.Show(exp.Message); }
             }
             if (MailFrom.InvokeRequired)
             {
@@ -829,8 +829,9 @@ public partial class meltaVia : Form
 							}
 						}
 					}
-					catch
+					catch (Exception exp)
 					{
+						MessageBox.Show(exp.Message);
 					}
 				}
 			}));
@@ -1312,8 +1313,9 @@ public partial class meltaVia : Form
 				}
 			}
 		}
-		catch
+		catch (Exception exp)
 		{
+			MessageBox.Show(exp.Message);
 		}
 	}
 }
