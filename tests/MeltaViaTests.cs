@@ -193,7 +193,7 @@ public class MeltaViaTests
         string built = Path.GetDirectoryName(new Uri(typeof(MainForm).Assembly.CodeBase).LocalPath);
         string program = Path.Combine(Path.GetTempPath(), "meltaVia-restart-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(program);
-        foreach (string file in Directory.GetFiles(Path.GetFullPath(Path.Combine(built, "..", "..", "..", "..", "002_meltaVia", "bin", new DirectoryInfo(built).Parent.Name, "net48"))))
+        foreach (string file in Directory.GetFiles(Path.GetFullPath(Path.Combine(built, "..", "..", "..", "..", "meltaVia", "bin", new DirectoryInfo(built).Parent.Name, "net48"))))
             File.Copy(file, Path.Combine(program, Path.GetFileName(file)));
         string exe = Path.Combine(program, "meltaVia.exe");
         Process first = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
