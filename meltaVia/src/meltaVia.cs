@@ -417,8 +417,7 @@ public partial class meltaVia : Form
 										{
 											try
 											{
-												clsFolderList flR = new clsFolderList();
-												flR = folder;
+												clsFolderList flR = folder;
 												flR.FullPath = pF;
 												pF = pF.Replace(OSTFilePath, "");
 												string[] subpaths = pF.Split(sep);
@@ -431,13 +430,13 @@ public partial class meltaVia : Form
 															try
 															{
 																parentkey = parentkey + pathFolder + sep.ToString();
-																int imageIndex2 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
 																TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 																if (childNode.Length == 0)
 																{
 																	if (nodeFinal == null)
 																	{
-																		nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex2, imageIndex2);
+																		nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																		if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																		{
 																			flR.TreeNode = nodeFinal;
@@ -445,7 +444,7 @@ public partial class meltaVia : Form
 																	}
 																	else
 																	{
-																		nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex2, imageIndex2);
+																		nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																		if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																		{
 																			flR.TreeNode = nodeFinal;
@@ -486,12 +485,11 @@ public partial class meltaVia : Form
 												{
 													try
 													{
-														clsFolderList flR = new clsFolderList();
-														flR = folder;
+														clsFolderList flR = folder;
 														flR.FullPath = pF;
 														pF = pF.Replace(OSTFilePath, "");
-														string[] array = pF.Split(sep);
-														foreach (string pathFolder in array)
+														string[] subpaths = pF.Split(sep);
+														foreach (string pathFolder in subpaths)
 														{
 															if (pathFolder != "")
 															{
@@ -554,25 +552,24 @@ public partial class meltaVia : Form
 												{
 													try
 													{
-														clsFolderList flR = new clsFolderList();
-														flR = folder;
+														clsFolderList flR = folder;
 														flR.FullPath = pF;
 														pF = pF.Replace(OSTFilePath, "");
-														string[] array2 = pF.Split(sep);
-														foreach (string pathFolder in array2)
+														string[] subpaths = pF.Split(sep);
+														foreach (string pathFolder in subpaths)
 														{
 															if (pathFolder != "")
 															{
 																try
 																{
 																	parentkey = parentkey + pathFolder + sep.ToString();
-																	int imageIndex3 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																	int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
 																	TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 																	if (childNode.Length == 0)
 																	{
 																		if (nodeFinal == null)
 																		{
-																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex3, imageIndex3);
+																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																			{
 																				flR.TreeNode = nodeFinal;
@@ -580,7 +577,7 @@ public partial class meltaVia : Form
 																		}
 																		else
 																		{
-																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex3, imageIndex3);
+																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																			{
 																				flR.TreeNode = nodeFinal;
@@ -622,8 +619,7 @@ public partial class meltaVia : Form
 												{
 													try
 													{
-														clsFolderList flR = new clsFolderList();
-														flR = folder;
+														clsFolderList flR = folder;
 														flR.FullPath = pF;
 														pF = pF.Replace(OSTFilePath, "");
 														string[] subpaths = pF.Split(sep);
@@ -634,13 +630,13 @@ public partial class meltaVia : Form
 																if (pathFolder != "")
 																{
 																	parentkey = parentkey + pathFolder + sep.ToString();
-																	int imageIndex4 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																	int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
 																	TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 																	if (childNode.Length == 0)
 																	{
 																		if (nodeFinal == null)
 																		{
-																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex4, imageIndex4);
+																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																			{
 																				flR.TreeNode = nodeFinal;
@@ -648,7 +644,7 @@ public partial class meltaVia : Form
 																		}
 																		else
 																		{
-																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex4, imageIndex4);
+																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																			{
 																				flR.TreeNode = nodeFinal;
@@ -690,25 +686,24 @@ public partial class meltaVia : Form
 												{
 													try
 													{
-														clsFolderList flR = new clsFolderList();
-														flR = folder;
+														clsFolderList flR = folder;
 														flR.FullPath = pF;
 														pF = pF.Replace(OSTFilePath, "");
-														string[] array3 = pF.Split(sep);
-														foreach (string pathFolder in array3)
+														string[] subpaths = pF.Split(sep);
+														foreach (string pathFolder in subpaths)
 														{
 															if (pathFolder != "")
 															{
 																try
 																{
 																	parentkey = parentkey + pathFolder + sep.ToString();
-																	int imageIndex5 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+																	int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
 																	TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 																	if (childNode.Length == 0)
 																	{
 																		if (nodeFinal == null)
 																		{
-																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex5, imageIndex5);
+																			nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																			{
 																				flR.TreeNode = nodeFinal;
@@ -716,7 +711,7 @@ public partial class meltaVia : Form
 																		}
 																		else
 																		{
-																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex5, imageIndex5);
+																			nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																			if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																			{
 																				flR.TreeNode = nodeFinal;
@@ -766,25 +761,24 @@ public partial class meltaVia : Form
 											}
 											try
 											{
-												clsFolderList flR = new clsFolderList();
-												flR = folder;
+												clsFolderList flR = folder;
 												flR.FullPath = pF;
 												pF = pF.Replace(OSTFilePath, "");
-												string[] array4 = pF.Split(sep);
-												foreach (string pathFolder in array4)
+												string[] subpaths = pF.Split(sep);
+												foreach (string pathFolder in subpaths)
 												{
 													if (pathFolder != "")
 													{
 														try
 														{
 															parentkey = parentkey + pathFolder + sep.ToString();
-															int imageIndex6 = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+															int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
 															TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 															if (childNode.Length == 0)
 															{
 																if (nodeFinal == null)
 																{
-																	nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex6, imageIndex6);
+																	nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																	if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																	{
 																		flR.TreeNode = nodeFinal;
@@ -792,7 +786,7 @@ public partial class meltaVia : Form
 																}
 																else
 																{
-																	nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex6, imageIndex6);
+																	nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
 																	if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 																	{
 																		flR.TreeNode = nodeFinal;
@@ -845,13 +839,13 @@ public partial class meltaVia : Form
 		{
 			OSTFilePath = folList.FilePath;
 			FolderList = folList.FolderList;
-			TreeNode treeNode2 = treeView.Nodes.Add(OSTFilePath);
-			char sep2 = '\\';
+			TreeNode treeNode = treeView.Nodes.Add(OSTFilePath);
+			char sep = '\\';
 			if (FolderList == null)
 			{
 				return;
 			}
-			int c2 = 0;
+			int c = 0;
 			try
 			{
 				if (callback != null)
@@ -862,7 +856,7 @@ public partial class meltaVia : Form
 			catch
 			{
 			}
-			foreach (clsFolderList folder2 in FolderList)
+			foreach (clsFolderList folder in FolderList)
 			{
 				try
 				{
@@ -871,30 +865,30 @@ public partial class meltaVia : Form
 						Thread.Sleep(50);
 						if (_language == "de")
 						{
-							callback.SetText("Even geduld a.u.b. - Maak mappenboom [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+							callback.SetText("Even geduld a.u.b. - Maak mappenboom [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
 						}
 						else if (_language == "es")
 						{
-							callback.SetText("Por favor espere - Crear árbol de carpetas [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+							callback.SetText("Por favor espere - Crear árbol de carpetas [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
 						}
 						else if (_language == "fr")
 						{
-							callback.SetText("Veuillez patienter - Construire l'arborescence des dossiers [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+							callback.SetText("Veuillez patienter - Construire l'arborescence des dossiers [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
 						}
 						else if (_language == "it")
 						{
-							callback.SetText("Attendere - Crea albero delle cartelle [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+							callback.SetText("Attendere - Crea albero delle cartelle [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
 						}
 						else if (_language == "ja")
 						{
-							callback.SetText("お待ちください - フォルダーツリーを作成します [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+							callback.SetText("お待ちください - フォルダーツリーを作成します [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
 						}
 						else
 						{
-							callback.SetText("Please wait - Build Folder Tree [" + folder2.FullPath.Replace(OSTFilePath, "") + "]");
+							callback.SetText("Please wait - Build Folder Tree [" + folder.FullPath.Replace(OSTFilePath, "") + "]");
 						}
-                        callback.StepTo(c2);
-						c2++;
+                        callback.StepTo(c);
+						c++;
 					}
 				}
 				catch
@@ -906,16 +900,15 @@ public partial class meltaVia : Form
 					{
 						string parentkey = "";
 						TreeNode nodeFinal = null;
-						string pF = folder2.FullPath;
-						if (pF != null && !folder2.folderInfo.ContainerClass.ToLower().Contains("contact") && !folder2.folderInfo.ContainerClass.ToLower().Contains("appointment") && !folder2.folderInfo.ContainerClass.ToLower().Contains("stickynote") && !folder2.folderInfo.ContainerClass.ToLower().Contains("task") && !folder2.folderInfo.ContainerClass.ToLower().Contains("journal"))
+						string pF = folder.FullPath;
+						if (pF != null && !folder.folderInfo.ContainerClass.ToLower().Contains("contact") && !folder.folderInfo.ContainerClass.ToLower().Contains("appointment") && !folder.folderInfo.ContainerClass.ToLower().Contains("stickynote") && !folder.folderInfo.ContainerClass.ToLower().Contains("task") && !folder.folderInfo.ContainerClass.ToLower().Contains("journal"))
 						{
 							try
 							{
-								clsFolderList flR2 = new clsFolderList();
-								flR2 = folder2;
-								flR2.FullPath = pF;
+								clsFolderList flR = folder;
+								flR.FullPath = pF;
 								pF = pF.Replace(OSTFilePath, "");
-								string[] subpaths = pF.Split(sep2);
+								string[] subpaths = pF.Split(sep);
 								foreach (string pathFolder in subpaths)
 								{
 									try
@@ -924,25 +917,25 @@ public partial class meltaVia : Form
 										{
 											try
 											{
-												parentkey = parentkey + pathFolder + sep2.ToString();
-												int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
-												TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+												parentkey = parentkey + pathFolder + sep.ToString();
+												int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+												TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 												if (childNode.Length == 0)
 												{
 													if (nodeFinal == null)
 													{
-														nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-														if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+														nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+														if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 														{
-															flR2.TreeNode = nodeFinal;
+															flR.TreeNode = nodeFinal;
 														}
 													}
 													else
 													{
 														nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-														if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+														if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 														{
-															flR2.TreeNode = nodeFinal;
+															flR.TreeNode = nodeFinal;
 														}
 													}
 												}
@@ -960,7 +953,7 @@ public partial class meltaVia : Form
 									{
 									}
 								}
-								FolderListMail.Add(flR2);
+								FolderListMail.Add(flR);
 							}
 							catch
 							{
@@ -971,45 +964,44 @@ public partial class meltaVia : Form
 					{
 						string parentkey = "";
 						TreeNode nodeFinal = null;
-						string pF = folder2.FullPath;
+						string pF = folder.FullPath;
 						if (pF != null)
 						{
 							try
 							{
-								if (folder2.folderInfo.ContainerClass.ToLower().Contains("contact"))
+								if (folder.folderInfo.ContainerClass.ToLower().Contains("contact"))
 								{
 									try
 									{
-										clsFolderList flR2 = new clsFolderList();
-										flR2 = folder2;
-										flR2.FullPath = pF;
+										clsFolderList flR = folder;
+										flR.FullPath = pF;
 										pF = pF.Replace(OSTFilePath, "");
-										string[] array = pF.Split(sep2);
-										foreach (string pathFolder in array)
+										string[] subpaths = pF.Split(sep);
+										foreach (string pathFolder in subpaths)
 										{
 											if (pathFolder != "")
 											{
 												try
 												{
-													parentkey = parentkey + pathFolder + sep2.ToString();
-													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
-													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													parentkey = parentkey + pathFolder + sep.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 													if (childNode.Length == 0)
 													{
 														if (nodeFinal == null)
 														{
-															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 														else
 														{
 															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 													}
@@ -1023,7 +1015,7 @@ public partial class meltaVia : Form
 												}
 											}
 										}
-										FolderListContact.Add(flR2);
+										FolderListContact.Add(flR);
 									}
 									catch
 									{
@@ -1039,45 +1031,44 @@ public partial class meltaVia : Form
 					{
 						string parentkey = "";
 						TreeNode nodeFinal = null;
-						string pF = folder2.FullPath;
+						string pF = folder.FullPath;
 						if (pF != null)
 						{
 							try
 							{
-								if (folder2.folderInfo.ContainerClass.ToLower().Contains("appointment"))
+								if (folder.folderInfo.ContainerClass.ToLower().Contains("appointment"))
 								{
 									try
 									{
-										clsFolderList flR2 = new clsFolderList();
-										flR2 = folder2;
-										flR2.FullPath = pF;
+										clsFolderList flR = folder;
+										flR.FullPath = pF;
 										pF = pF.Replace(OSTFilePath, "");
-										string[] array2 = pF.Split(sep2);
-										foreach (string pathFolder in array2)
+										string[] subpaths = pF.Split(sep);
+										foreach (string pathFolder in subpaths)
 										{
 											if (pathFolder != "")
 											{
 												try
 												{
-													parentkey = parentkey + pathFolder + sep2.ToString();
-													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
-													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													parentkey = parentkey + pathFolder + sep.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 													if (childNode.Length == 0)
 													{
 														if (nodeFinal == null)
 														{
-															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 														else
 														{
 															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 													}
@@ -1091,7 +1082,7 @@ public partial class meltaVia : Form
 												}
 											}
 										}
-										FolderListCalendar.Add(flR2);
+										FolderListCalendar.Add(flR);
 									}
 									catch
 									{
@@ -1107,45 +1098,44 @@ public partial class meltaVia : Form
 					{
 						string parentkey = "";
 						TreeNode nodeFinal = null;
-						string pF = folder2.FullPath;
+						string pF = folder.FullPath;
 						if (pF != null)
 						{
 							try
 							{
-								if (folder2.folderInfo.ContainerClass.ToLower().Contains("stickynote"))
+								if (folder.folderInfo.ContainerClass.ToLower().Contains("stickynote"))
 								{
 									try
 									{
-										clsFolderList flR2 = new clsFolderList();
-										flR2 = folder2;
-										flR2.FullPath = pF;
+										clsFolderList flR = folder;
+										flR.FullPath = pF;
 										pF = pF.Replace(OSTFilePath, "");
-										string[] subpaths = pF.Split(sep2);
+										string[] subpaths = pF.Split(sep);
 										foreach (string pathFolder in subpaths)
 										{
 											try
 											{
 												if (pathFolder != "")
 												{
-													parentkey = parentkey + pathFolder + sep2.ToString();
-													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
-													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													parentkey = parentkey + pathFolder + sep.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 													if (childNode.Length == 0)
 													{
 														if (nodeFinal == null)
 														{
-															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 														else
 														{
 															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 													}
@@ -1159,7 +1149,7 @@ public partial class meltaVia : Form
 											{
 											}
 										}
-										FolderListNotes.Add(flR2);
+										FolderListNotes.Add(flR);
 									}
 									catch
 									{
@@ -1175,45 +1165,44 @@ public partial class meltaVia : Form
 					{
 						string parentkey = "";
 						TreeNode nodeFinal = null;
-						string pF = folder2.FullPath;
+						string pF = folder.FullPath;
 						if (pF != null)
 						{
 							try
 							{
-								if (folder2.folderInfo.ContainerClass.ToLower().Contains("task"))
+								if (folder.folderInfo.ContainerClass.ToLower().Contains("task"))
 								{
 									try
 									{
-										clsFolderList flR2 = new clsFolderList();
-										flR2 = folder2;
-										flR2.FullPath = pF;
+										clsFolderList flR = folder;
+										flR.FullPath = pF;
 										pF = pF.Replace(OSTFilePath, "");
-										string[] array3 = pF.Split(sep2);
-										foreach (string pathFolder in array3)
+										string[] subpaths = pF.Split(sep);
+										foreach (string pathFolder in subpaths)
 										{
 											if (pathFolder != "")
 											{
 												try
 												{
-													parentkey = parentkey + pathFolder + sep2.ToString();
-													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
-													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													parentkey = parentkey + pathFolder + sep.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 													if (childNode.Length == 0)
 													{
 														if (nodeFinal == null)
 														{
-															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 														else
 														{
 															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 													}
@@ -1227,7 +1216,7 @@ public partial class meltaVia : Form
 												}
 											}
 										}
-										FolderListTask.Add(flR2);
+										FolderListTask.Add(flR);
 									}
 									catch
 									{
@@ -1243,45 +1232,44 @@ public partial class meltaVia : Form
 					{
 						string parentkey = "";
 						TreeNode nodeFinal = null;
-						string pF = folder2.FullPath;
+						string pF = folder.FullPath;
 						if (pF != null)
 						{
 							try
 							{
-								if (folder2.folderInfo.ContainerClass.ToLower().Contains("journal"))
+								if (folder.folderInfo.ContainerClass.ToLower().Contains("journal"))
 								{
 									try
 									{
-										clsFolderList flR2 = new clsFolderList();
-										flR2 = folder2;
-										flR2.FullPath = pF;
+										clsFolderList flR = folder;
+										flR.FullPath = pF;
 										pF = pF.Replace(OSTFilePath, "");
-										string[] array4 = pF.Split(sep2);
-										foreach (string pathFolder in array4)
+										string[] subpaths = pF.Split(sep);
+										foreach (string pathFolder in subpaths)
 										{
 											if (pathFolder != "")
 											{
 												try
 												{
-													parentkey = parentkey + pathFolder + sep2.ToString();
-													int imageIndex = GetImageIndex(pathFolder, folder2.folderInfo.ContainerClass);
-													TreeNode[] childNode = treeNode2.Nodes.Find(parentkey, searchAllChildren: true);
+													parentkey = parentkey + pathFolder + sep.ToString();
+													int imageIndex = GetImageIndex(pathFolder, folder.folderInfo.ContainerClass);
+													TreeNode[] childNode = treeNode.Nodes.Find(parentkey, searchAllChildren: true);
 													if (childNode.Length == 0)
 													{
 														if (nodeFinal == null)
 														{
-															nodeFinal = treeNode2.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															nodeFinal = treeNode.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 														else
 														{
 															nodeFinal = nodeFinal.Nodes.Add(parentkey, pathFolder, imageIndex, imageIndex);
-															if (flR2.TreeNode.FullPath == nodeFinal.FullPath)
+															if (flR.TreeNode.FullPath == nodeFinal.FullPath)
 															{
-																flR2.TreeNode = nodeFinal;
+																flR.TreeNode = nodeFinal;
 															}
 														}
 													}
@@ -1295,7 +1283,7 @@ public partial class meltaVia : Form
 												}
 											}
 										}
-										FolderListJournal.Add(flR2);
+										FolderListJournal.Add(flR);
 									}
 									catch
 									{
