@@ -31,7 +31,7 @@ namespace meltaVia
             this.toolStripButtonActivateNow = new System.Windows.Forms.ToolStripButton();
             this.toolStripExit = new System.Windows.Forms.ToolStripButton();
             this.buttonLang = new System.Windows.Forms.Button();
-            this._context_menu_string = new System.Windows.Forms.ContextMenuStrip(this.components);
+            this._context_menu_strip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.statusStrip1 = new System.Windows.Forms.StatusStrip();
             this.toolStripStatusL1 = new System.Windows.Forms.ToolStripStatusLabel();
             this.panelProgress = new System.Windows.Forms.Panel();
@@ -118,7 +118,7 @@ namespace meltaVia
             this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.toolStripOpen, this.toolStripConvert, this.toolStripOffice365, this.toolStripButton1, this.toolStripButtonBuyNow, this.toolStripButtonActivateNow, this.toolStripExit });
             this.toolStrip1.Name = "toolStrip1";
             // language button and its menu
-            this._context_menu_string.Name = "_context_menu_string";
+            this._context_menu_strip.Name = "_context_menu_strip";
             this.buttonLang.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
             this.buttonLang.Location = new System.Drawing.Point(992, 0);
             this.buttonLang.Name = "buttonLang";
@@ -348,7 +348,7 @@ namespace meltaVia
         private System.Windows.Forms.ToolStripButton toolStripButtonActivateNow;
         private System.Windows.Forms.ToolStripButton toolStripExit;
         private System.Windows.Forms.Button buttonLang;
-        private System.Windows.Forms.ContextMenuStrip _context_menu_string;
+        private System.Windows.Forms.ContextMenuStrip _context_menu_strip;
         private System.Windows.Forms.StatusStrip statusStrip1;
         private System.Windows.Forms.ToolStripStatusLabel toolStripStatusL1;
         private System.Windows.Forms.Panel panelProgress;

@@ -562,7 +562,7 @@ namespace meltaVia
                             if (File.Exists(image_path))
                             {
                                 var image = Image.FromFile(image_path);
-                                _context_menu_string.Items.Add(entit, image);
+                                _context_menu_strip.Items.Add(entit, image);
                                 if (_language == code)
                                 {
                                     buttonLang.Text = entit.ToUpper();
@@ -573,7 +573,7 @@ namespace meltaVia
                             }
                             else
                             {
-                                _context_menu_string.Items.Add(entit);
+                                _context_menu_strip.Items.Add(entit);
                                 if (_language == code)
                                 {
                                     buttonLang.Text = entit.ToUpper();
@@ -584,15 +584,15 @@ namespace meltaVia
                         }
                         else
                         {
-                            _context_menu_string.Items.Add(entit);
+                            _context_menu_strip.Items.Add(entit);
                         }
                     }
                     catch 
                     {
-                        _context_menu_string.Items.Add(entit);
+                        _context_menu_strip.Items.Add(entit);
                     }
                 }
-                _context_menu_string.ItemClicked += new ToolStripItemClickedEventHandler(myContextMenuStrip_ItemClicked);
+                _context_menu_strip.ItemClicked += new ToolStripItemClickedEventHandler(myContextMenuStrip_ItemClicked);
             }
             catch 
             {
@@ -638,7 +638,7 @@ namespace meltaVia
         }
         private void buttonLang_Click(object sender, EventArgs e)
         {
-            _context_menu_string.Show(buttonLang, new Point(0, buttonLang.Height));
+            _context_menu_strip.Show(buttonLang, new Point(0, buttonLang.Height));
         }
         private void myContextMenuStrip_ItemClicked(Object sender, ToolStripItemClickedEventArgs e)
         {
@@ -720,12 +720,12 @@ namespace meltaVia
                 try
                 {
                     Aspose.Email.Mapi.MapiMessage _msg = Aspose.Email.Mapi.MapiMessage.FromFile(tempobj.cPath);
-                    miritia.PDFCreator _reciepent = new miritia.PDFCreator();
+                    miritia.PDFCreator _pdfCreator = new miritia.PDFCreator();
                     textBoxszFrom.Text = tempobj.szFrom;
                     textBoxszSubject.Text = tempobj.szSubject;
                     textBoxszDate.Text = tempobj.szDate;
-                    textBoxszTo.Text = _reciepent.GetReciepent(_msg, Aspose.Email.Mapi.MapiRecipientType.MAPI_TO);
-                    textBoxszCc.Text = _reciepent.GetReciepent(_msg, Aspose.Email.Mapi.MapiRecipientType.MAPI_CC);
+                    textBoxszTo.Text = _pdfCreator.GetReciepent(_msg, Aspose.Email.Mapi.MapiRecipientType.MAPI_TO);
+                    textBoxszCc.Text = _pdfCreator.GetReciepent(_msg, Aspose.Email.Mapi.MapiRecipientType.MAPI_CC);
                     listView1.Items.Clear();
                     string filehtml = "";
                     try
