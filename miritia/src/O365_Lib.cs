@@ -552,20 +552,20 @@ namespace miritia
                     {
                         contact.PhoneNumbers[PhoneNumberKey.BusinessPhone] = _busines;
                     }
-                    String _largest_kin = mContact.Telephones.CallbackTelephoneNumber;
-                    if (!string.IsNullOrEmpty(_largest_kin))
+                    String _callback = mContact.Telephones.CallbackTelephoneNumber;
+                    if (!string.IsNullOrEmpty(_callback))
                     {
-                        contact.PhoneNumbers[PhoneNumberKey.Callback] = _largest_kin;
+                        contact.PhoneNumbers[PhoneNumberKey.Callback] = _callback;
                     }
                     String _home_fax = mContact.ElectronicAddresses.HomeFax.FaxNumber;
                     if (!string.IsNullOrEmpty(_home_fax))
                     {
                         contact.PhoneNumbers[PhoneNumberKey.HomeFax] = _home_fax;
                     }
-                    String _business_number = mContact.ElectronicAddresses.BusinessFax.FaxNumber;
-                    if (!string.IsNullOrEmpty(_business_number))
+                    String _business_fax = mContact.ElectronicAddresses.BusinessFax.FaxNumber;
+                    if (!string.IsNullOrEmpty(_business_fax))
                     {
-                        contact.PhoneNumbers[PhoneNumberKey.BusinessFax] = _business_number;
+                        contact.PhoneNumbers[PhoneNumberKey.BusinessFax] = _business_fax;
                     }
                     String _car = mContact.Telephones.CarTelephoneNumber;
                     if (!string.IsNullOrEmpty(_car))
@@ -692,7 +692,7 @@ namespace miritia
                     }
                     else
                     {
-                        appInfo.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)mAppointment.Body;
+                        appInfo.Body = mAppointment.Body;
                     }
                     if (mAppointment.Attachments.Count > 0)
                     {
@@ -796,11 +796,10 @@ namespace miritia
                 if (message != null)
                 {
                     Microsoft.Exchange.WebServices.Data.Task taskInfo = new Microsoft.Exchange.WebServices.Data.Task(service);
-                    Aspose.Email.Mapi.MapiTask mTask = new Aspose.Email.Mapi.MapiTask();
-                    mTask = (Aspose.Email.Mapi.MapiTask)message.ToMapiMessageItem();
+                    Aspose.Email.Mapi.MapiTask mTask = (Aspose.Email.Mapi.MapiTask)message.ToMapiMessageItem();
                     try
                     {
-                        taskInfo.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)mTask.Body;
+                        taskInfo.Body = mTask.Body;
                         if (mTask.Attachments.Count > 0)
                         {
                             foreach (Aspose.Email.Mapi.MapiAttachment att in mTask.Attachments)
@@ -846,7 +845,7 @@ namespace miritia
                     Microsoft.Exchange.WebServices.Data.Task taskInfo = new Microsoft.Exchange.WebServices.Data.Task(this.exservices);
                     try
                     {
-                        taskInfo.Body = (Microsoft.Exchange.WebServices.Data.MessageBody)mMapiTask.Body;
+                        taskInfo.Body = mMapiTask.Body;
                         if (mMapiTask.Attachments.Count > 0)
                         {
                             foreach (Aspose.Email.Mapi.MapiAttachment att in mMapiTask.Attachments)
@@ -1097,7 +1096,7 @@ namespace miritia
                             {
                                 if (f.DisplayName != null)
                                 {
-                                    if ((String)f.DisplayName.ToLower() == (String)sub.ToLower())
+                                    if (f.DisplayName.ToLower() == sub.ToLower())
                                     {
                                         isFound = true;
                                         _rootfolder = f;
